@@ -74,6 +74,7 @@ public class ViewMain : MonoBehaviour, I_Observer {
 		EventManager.Instance.StartListening(ViewEvents.VIEW_BACK_KEY_EVENT, viewBackKey);
 		EventManager.Instance.StartListening(ViewEvents.VIEW_REMOVE_ALL_POPUP_EVENT, removeAllPopup);
 		EventManager.Instance.StartListening(ViewEvents.VIEW_TOAST_ALERT_EVENT, toastAlertView);
+		ObserverManager.Instance.registerObserver(this);
 #endregion
 
 		viewList = new ArrayList();
