@@ -8,8 +8,7 @@ using UnityEngine;
 /// The Unity player's part: creates the scene's one GameObject with MainTrigger and runs frames
 /// until Application.Quit. Each line on stdin stands for the mouse (see click).
 /// </summary>
-public static class Start
-{
+public static class Start {
 	public static int Main() {
 		Console.OutputEncoding = new UTF8Encoding(false);
 		ConcurrentQueue<string> lines = new ConcurrentQueue<string>();

@@ -5,8 +5,7 @@ using System.Net.Sockets;
 using System.Text;
 using Xunit;
 
-public class BoardTests : Scene
-{
+public class BoardTests : Scene {
 	private readonly Board board = new Board("testboard");
 
 	public BoardTests() {

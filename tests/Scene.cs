@@ -9,8 +9,7 @@ using Xunit;
 /// <summary>
 /// Starts the program as the start does, steps its frames, and keeps what it prints (the screen).
 /// </summary>
-public abstract class Scene : IDisposable
-{
+public abstract class Scene : IDisposable {
 	private readonly TextWriter console = Console.Out;
 	private readonly StringWriter printed = new StringWriter();
 

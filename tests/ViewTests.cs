@@ -3,8 +3,7 @@ using System.Globalization;
 using UnityEngine;
 using Xunit;
 
-public class ViewTests : Scene
-{
+public class ViewTests : Scene {
 	[Fact]
 	public void StartsIdle() {
 		Open();

@@ -6,8 +6,7 @@ using System;
 using System.Runtime.InteropServices;
 using System.Threading;
 
-public class Board : IDisposable
-{
+public class Board : IDisposable {
 	private const int O_RDWR = 2, O_NOCTTY = 0x100, O_NONBLOCK = 0x800, F_GETFL = 3, F_SETFL = 4;
 
 	private readonly int master;

@@ -29,7 +29,7 @@ namespace UnityEngine {
 		}
 
 		public override bool Equals(object other) {
-			return this == other as Object;
+			return base.Equals(other);
 		}
 
 		public override int GetHashCode() {
@@ -271,7 +271,7 @@ namespace UnityEngine {
 		}
 	}
 
-	public sealed class Coroutine {
+	internal sealed class Coroutine {
 		internal readonly IEnumerator routine;
 		internal bool stopped;
 		private float wakeAt;
