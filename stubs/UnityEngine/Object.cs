@@ -254,11 +254,11 @@ namespace UnityEngine {
 		}
 
 		public void StopCoroutine(IEnumerator routine) {
-			foreach (Coroutine c in coroutines.Where(c => c.routine == routine).ToArray()) c.Stop(this);
+			foreach (Coroutine c in coroutines.Where(c => c.routine == routine)) c.stopped = true;
 		}
 
 		public void StopAllCoroutines() {
-			foreach (Coroutine c in coroutines.ToArray()) c.Stop(this);
+			foreach (Coroutine c in coroutines) c.stopped = true;
 		}
 
 		public static void print(object message) {
@@ -294,11 +294,6 @@ namespace UnityEngine {
 			}
 			WaitForSeconds wait = routine.Current as WaitForSeconds;
 			wakeAt = wait == null ? 0 : Time.realtimeSinceStartup + wait.seconds;
-		}
-
-		internal void Stop(MonoBehaviour owner) {
-			stopped = true;
-			owner.coroutines.Remove(this);
 		}
 	}
 
