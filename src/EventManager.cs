@@ -28,7 +28,7 @@ public class EventManager : MonoBehaviour
                 if (_instance == null) {
                     _instance = (EventManager)FindObjectOfType(typeof(EventManager));
     
-                    if (FindObjectsOfType(typeof(EventManager)).Length > 1) {
+                    if (FindObjectsOfType(typeof(EventManager)).Length > 0) {
                         _instance.initialize ();
                         return _instance;
                     }

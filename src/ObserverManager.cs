@@ -26,9 +26,9 @@ public class ObserverManager : MonoBehaviour, I_Subject {
 				if(_instance == null) {
 					_instance = (ObserverManager) FindObjectOfType(typeof(ObserverManager));
 					
-					// With more than one manager in the scene, the first one found is
-					// reinitialized, which clears its observer list.
-					if( FindObjectsOfType(typeof(ObserverManager)).Length > 1 ) {
+					// A manager already in the scene (the first one found, if several) is
+					// initialized here, which clears its observer list.
+					if( FindObjectsOfType(typeof(ObserverManager)).Length > 0 ) {
 						_instance.initialize();
 						
 						return _instance;

@@ -54,7 +54,7 @@ public class SerialPortManager : MonoBehaviour {
             {
                 _instance = (SerialPortManager)FindObjectOfType(typeof(SerialPortManager));
 
-                if (FindObjectsOfType(typeof(SerialPortManager)).Length > 1)
+                if (FindObjectsOfType(typeof(SerialPortManager)).Length > 0)
                 {
                     _instance.initialize();
 

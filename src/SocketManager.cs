@@ -43,7 +43,7 @@ public class SocketManager : MonoBehaviour
             {
                 _instance = (SocketManager)FindObjectOfType(typeof(SocketManager));
 
-                if (FindObjectsOfType(typeof(SocketManager)).Length > 1)
+                if (FindObjectsOfType(typeof(SocketManager)).Length > 0)
                 {
                     _instance.initialize();
                     return _instance;

@@ -23,7 +23,7 @@ public class SoundManager : MonoBehaviour
             if (_instance == null) {
                 _instance = (SoundManager)FindObjectOfType(typeof(SoundManager));
     
-                if (FindObjectsOfType(typeof(SoundManager)).Length > 1) {
+                if (FindObjectsOfType(typeof(SoundManager)).Length > 0) {
                     _instance.initialize ();
                     return _instance;
                 }

@@ -109,6 +109,21 @@ public class ViewTests : Scene {
 	}
 
 	[Fact]
+	public void ManagersAlreadyInTheSceneServe() {
+		GameObject managers = new GameObject("Managers");
+		managers.AddComponent<EventManager>();
+		managers.AddComponent<ObserverManager>();
+		managers.AddComponent<SoundManager>();
+		managers.AddComponent<SocketManager>();
+		managers.AddComponent<SerialPortManager>();
+		Open();
+		Click("btnHelp");
+		Assert.Contains("sound button", Screen());
+		Assert.NotNull(GameObject.Find("PopupHelp"));
+		Assert.Equal(255, SerialPortManager.getInstance().getSensorInfoList()[0].data);
+	}
+
+	[Fact]
 	public void ObserverEventsReachViewMainAfterADelay() {
 		Open();
 		ObserverManager.Instance.callEventData(ObserverData.Type.APP_EXIT, null);
