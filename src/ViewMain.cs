@@ -222,6 +222,10 @@ public class ViewMain : MonoBehaviour, I_Observer {
 
 		popupList.Clear();
 		current = currentScreen;
+
+		if (current != null) {
+			current.GetComponent<View>().onResume(null);
+		}
 	}
 
 	private void viewBackKey(ViewData data) {
@@ -276,10 +280,10 @@ public class ViewMain : MonoBehaviour, I_Observer {
 
 		// Only a screen replaces a screen; opening a popup keeps the screen alive beneath it,
 		// paused.
-		if (current != null && currentViewData != null && currentViewData.getViewType() == ViewData.VIEW_TYPE_VIEW && data.getViewType() == ViewData.VIEW_TYPE_VIEW) {
-			View view = current.GetComponent<View>();
+		if (currentScreen != null && currentViewData != null && currentViewData.getViewType() == ViewData.VIEW_TYPE_VIEW && data.getViewType() == ViewData.VIEW_TYPE_VIEW) {
+			View view = currentScreen.GetComponent<View>();
 			view.onDestroy();
-			Destroy(current);
+			Destroy(currentScreen);
 			Resources.UnloadUnusedAssets();
 			GC.Collect();
 		}

@@ -106,6 +106,18 @@ public class ViewTests : Scene {
 		EventManager.Instance.TriggerEvent(ViewEvents.VIEW_CHANGE_EVENT, new ViewData(MainTrigger.PopupHelp, ViewData.VIEW_TYPE_POPUP));
 		EventManager.Instance.TriggerEvent(ViewEvents.VIEW_REMOVE_ALL_POPUP_EVENT, null);
 		Assert.Null(GameObject.Find("PopupHelp"));
+		Assert.False(Find<View>("ScreenMain").isPause());
+	}
+
+	[Fact]
+	public void ANewScreenUnderAPopupReplacesTheOldScreen() {
+		Open();
+		View old = Find<View>("ScreenMain");
+		Click("btnHelp");
+		EventManager.Instance.TriggerEvent(ViewEvents.VIEW_CHANGE_EVENT, new ViewData(MainTrigger.ScreenMain, ViewData.VIEW_TYPE_VIEW));
+		Assert.True(old == null);
+		Assert.Single(Object.FindObjectsOfType(typeof(ScreenMain)));
+		Assert.NotNull(GameObject.Find("PopupHelp"));
 	}
 
 	[Fact]
