@@ -127,6 +127,7 @@ public class SocketManager : MonoBehaviour
         {
             yield return null;
 
+            lock (queueSocket)
             if (queueSocket.Count > 0)
             {
                 if (queueSocket.Count > 1)
@@ -167,28 +168,39 @@ public class SocketManager : MonoBehaviour
                 if (connectedTcpClient != null)
                 {
                     print("2000");
-                    using (NetworkStream stream = connectedTcpClient.GetStream())
+                    try
                     {
-                        int rValue = stream.Read(bytes, 0, bytes.Length);
-
-                        if (rValue > 0)
+                        using (NetworkStream stream = connectedTcpClient.GetStream())
                         {
-                            print("3000");
-                            var incommingData = new byte[rValue];
-                            Array.Copy(bytes, 0, incommingData, 0, rValue);
-                            String clientMessage = Encoding.ASCII.GetString(incommingData);
+                            int rValue = stream.Read(bytes, 0, bytes.Length);
 
-                            var myArr = clientMessage.Split(" "[0])[1].Split("/"[0]);
+                            if (rValue > 0)
+                            {
+                                print("3000");
+                                var incommingData = new byte[rValue];
+                                Array.Copy(bytes, 0, incommingData, 0, rValue);
+                                String clientMessage = Encoding.ASCII.GetString(incommingData);
 
-                            outCmd = myArr[1];
-                            var myList = new List<string>(myArr);
-                            myList.RemoveAt(0);
-                            myList.RemoveAt(0);
-                            myArr = myList.ToArray();
+                                var myArr = clientMessage.Split(" "[0])[1].Split("/"[0]);
 
-                            SocketInfo info = new SocketInfo(outCmd, myArr);
-                            parseSocket(info);
+                                outCmd = myArr[1];
+                                var myList = new List<string>(myArr);
+                                myList.RemoveAt(0);
+                                myList.RemoveAt(0);
+                                myArr = myList.ToArray();
+
+                                SocketInfo info = new SocketInfo(outCmd, myArr);
+
+                                lock (queueSocket)
+                                {
+                                    parseSocket(info);
+                                }
+                            }
                         }
+                    }
+                    catch (Exception e)
+                    {
+                        print("request error: " + e.Message);
                     }
 
                     connectedTcpClient.Close();

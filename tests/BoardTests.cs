@@ -25,6 +25,7 @@ public class BoardTests : Scene {
 	private static string Get(string path) {
 		try {
 			using (TcpClient client = new TcpClient("127.0.0.1", 9012)) {
+				client.ReceiveTimeout = 3000;
 				byte[] request = Encoding.ASCII.GetBytes("GET " + path + " HTTP/1.1\r\nHost: 127.0.0.1\r\n\r\n");
 				client.GetStream().Write(request, 0, request.Length);
 				return new StreamReader(client.GetStream()).ReadToEnd();
@@ -73,6 +74,7 @@ public class BoardTests : Scene {
 		}
 
 		int[] reset = { 255, 255, 255, 255, 0, 255, 0, 0, 0, 0 };
+		Get("/analogWrite/9/high");
 		Get("/reset_all");
 		Assert.True(Until(() => Pins().SequenceEqual(reset), 2));
 
