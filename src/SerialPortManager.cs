@@ -320,8 +320,8 @@ public class SerialPortManager : MonoBehaviour {
 		for(int i=0;i<8;i++) {
 			int channel = Convert.ToInt32(hexData.Substring(i*4,1), 16);
 			int order = (Convert.ToInt32(hexData.Substring(i*4+1, 1),16)) & 1;
-			// A 10-bit value: low bit of the second nibble, then the next two nibbles. Example
-			// "8135" gives 256|0x35 = 309.
+			// An 8-bit value: the low bit of the second nibble is bit 7, the next two nibbles (a
+			// low byte whose top bit is clear) bits 0-6. Example "8135" gives 128|0x35 = 181.
 			int data = ((Convert.ToInt32(hexData.Substring(i*4+2,1),16))|order<<3)<<4 | Convert.ToInt32(hexData.Substring(i*4+3,1),16);
 
 			sensorList[i].channel = channel;
