@@ -14,8 +14,8 @@ public class PopupHelp : View
 
     private void onFinishedCenter()
     {
-        int pageCount = System.Convert.ToInt32(centerOnChild.centeredObject.name.Substring(4));
-        processPageIndex(pageCount);
+        int pageIndex = System.Convert.ToInt32(centerOnChild.centeredObject.name.Substring(4));
+        processPageIndex(pageIndex);
     }
 
     private void processPageIndex(int index)
