@@ -317,7 +317,7 @@ public class SerialPortManager : MonoBehaviour {
 	/// </summary>
 	private void parseReceivedData(string hexData) {
 
-		for(int i=0;i<8;i++) {
+		for(int i=0;i<MAX_SENSOR_COUNT;i++) {
 			int channel = Convert.ToInt32(hexData.Substring(i*4,1), 16);
 			int order = (Convert.ToInt32(hexData.Substring(i*4+1, 1),16)) & 1;
 			// An 8-bit value: the low bit of the second nibble is bit 7, the next two nibbles (a
@@ -391,21 +391,21 @@ public class SerialPortManager : MonoBehaviour {
 
 		// Two ports share each channel from 10 to 14; the name picks the order bit in
 		// OutputPortInfo.hexData.
-		outputPortList.Add(new OutputPortInfo("Motor4", 10, 255));
-		outputPortList.Add(new OutputPortInfo("Analog5", 10, 255));
+		outputPortList.Add(new OutputPortInfo("Motor4", OutputPortData.CHANNEL_MOTOR4, OutputPortData.MOTOR_STOP));
+		outputPortList.Add(new OutputPortInfo("Analog5", OutputPortData.CHANNEL_ANALOG5, 255));
 
 
-		outputPortList.Add(new OutputPortInfo("Analog6", 11, 255));
-		outputPortList.Add(new OutputPortInfo("Motor7", 11, 255));
+		outputPortList.Add(new OutputPortInfo("Analog6", OutputPortData.CHANNEL_ANALOG6, 255));
+		outputPortList.Add(new OutputPortInfo("Motor7", OutputPortData.CHANNEL_MOTOR7, OutputPortData.MOTOR_STOP));
 
-		outputPortList.Add(new OutputPortInfo("Motor8", 12, 0));
-		outputPortList.Add(new OutputPortInfo("Analog9", 12, 255));
+		outputPortList.Add(new OutputPortInfo("Motor8", OutputPortData.CHANNEL_MOTOR8, 0));
+		outputPortList.Add(new OutputPortInfo("Analog9", OutputPortData.CHANNEL_ANALOG9, 255));
 				
-		outputPortList.Add(new OutputPortInfo("Digital10", 13, 0));
-		outputPortList.Add(new OutputPortInfo("Digital11", 13, 0));
+		outputPortList.Add(new OutputPortInfo("Digital10", OutputPortData.CHANNEL_DIGITAL10, OutputPortData.DIGITAL_OFF));
+		outputPortList.Add(new OutputPortInfo("Digital11", OutputPortData.CHANNEL_DIGITAL11, OutputPortData.DIGITAL_OFF));
 
-		outputPortList.Add(new OutputPortInfo("Digital12", 14, 0));
-		outputPortList.Add(new OutputPortInfo("Digital13", 14, 0));
+		outputPortList.Add(new OutputPortInfo("Digital12", OutputPortData.CHANNEL_DIGITAL12, OutputPortData.DIGITAL_OFF));
+		outputPortList.Add(new OutputPortInfo("Digital13", OutputPortData.CHANNEL_DIGITAL13, OutputPortData.DIGITAL_OFF));
 	}
 
 	public void outputPortReset() {

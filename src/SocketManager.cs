@@ -268,10 +268,10 @@ public class SocketManager : MonoBehaviour
 
                 if (portName != null)
                 {
-                    int data = 0;
+                    int data = OutputPortData.DIGITAL_OFF;
 
                     if (info.param[1] == "on" || info.param[1] == "켜기")
-                        data = 1;
+                        data = OutputPortData.DIGITAL_ON;
 
                     info.portName = portName;
                     info.data = data;
@@ -303,17 +303,17 @@ public class SocketManager : MonoBehaviour
                     if (info.param[1] == "stop" || info.param[1] == "정지")
                     {
                         info.portName = "Motor4";
-                        info.data = 255;
+                        info.data = OutputPortData.MOTOR_STOP;
                     }
                     else if (info.param[1] == "clockwise" || info.param[1] == "시계방향")
                     {
                         info.portName = "Motor4";
-                        info.data = 0;
+                        info.data = OutputPortData.MOTOR_TURN_RIGHT;
                     }
                     else if (info.param[1] == "anticlockwise" || info.param[1] == "반시계방향")
                     {
                         info.portName = "Motor4";
-                        info.data = 180;
+                        info.data = OutputPortData.MOTOR_TURN_LEFT;
                     }
                 }
                 else if (info.param[0] == "right" || info.param[0] == "오른쪽")
@@ -321,17 +321,17 @@ public class SocketManager : MonoBehaviour
                     if (info.param[1] == "stop" || info.param[1] == "정지")
                     {
                         info.portName = "Motor7";
-                        info.data = 255;
+                        info.data = OutputPortData.MOTOR_STOP;
                     }
                     else if (info.param[1] == "clockwise" || info.param[1] == "시계방향")
                     {
                         info.portName = "Motor7";
-                        info.data = 0;
+                        info.data = OutputPortData.MOTOR_TURN_RIGHT;
                     }
                     else if (info.param[1] == "anticlockwise" || info.param[1] == "반시계방향")
                     {
                         info.portName = "Motor7";
-                        info.data = 180;
+                        info.data = OutputPortData.MOTOR_TURN_LEFT;
                     }
                 }
 
